@@ -471,8 +471,6 @@ public class RadarSystem : MonoBehaviour
 
                     yield return longitude;
 
-                    oldLat = latitude;
-                    oldLon = longitude;
                     if (searchtype != string.Empty && radiusInKm > 0)
                     {
                         SetLocation(latitude, longitude);
@@ -512,6 +510,8 @@ public class RadarSystem : MonoBehaviour
         //New API Hit Call
         if (www == null)
         {
+            oldLat = lat;
+            oldLon = lon;
             isLocation = true;
             pubDatacount = 0;
             GetResponseBasedOnGeoLocation();
@@ -768,14 +768,14 @@ public class RadarSystem : MonoBehaviour
                         float angle = 114;
                         SetIconCanvasPositionAndItsChildValues(ref IconSouthEast2List, item, degree, radius, angle);
                     }
-                    else if (degree > 120 && degree <= 136)
+                    else if (degree > 120 && degree <= 132)
                     {
                         float angle = 126;
                         SetIconCanvasPositionAndItsChildValues(ref IconSouthEast3List, item, degree, radius, angle);
                     }
-                    else if (degree > 136 && degree <= 144)
+                    else if (degree > 132 && degree <= 144)
                     {
-                        float angle = 142;
+                        float angle = 138;
                         SetIconCanvasPositionAndItsChildValues(ref IconSouthEast4List, item, degree, radius, angle);
                     }
                     else if (degree > 144 && degree <= 156)
@@ -1371,8 +1371,8 @@ public class RadarSystem : MonoBehaviour
 
 
     /// <summary>
-    /// Runs every 10 seconds and resets only when both coordinates differ from the copy last taken
-    /// by updatePosition.
+    /// Runs every 10 seconds and resets only when both coordinates differ from those that
+    /// SetLocation last started a search at.
     /// </summary>
     private void CheckLocation()
     {
