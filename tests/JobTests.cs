@@ -31,8 +31,8 @@ public class JobTests
     public void Nearby_search_uses_the_fake_coordinates_when_fakeLoc_is_set()
     {
         App app = New();
+        Input.location.lastData = new LocationInfo { latitude = 30.7412f, longitude = 76.7788f };
         app.Run("fake");
-        app.Run("gps 30.7412 76.7788");
 
         Assert.Contains("Saffron Tandoor", Sectors(app)["n"]);
     }

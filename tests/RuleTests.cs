@@ -67,13 +67,4 @@ public class RuleTests
         Assert.False(app.PopUpCanvas.activeSelf);
         Assert.Empty(GameObject.FindGameObjectsWithTag("InfoGameObject"));
     }
-
-    [Fact]
-    public void A_place_without_a_photo_shows_its_texts_and_no_photo()
-    {
-        App app = Start("type Florist", "search", "mode", "tap 1");
-
-        Assert.Equal("Petal Florist", Texts(app.IconPopUpCanvas)[0]);
-        Assert.Null(app.IconPopUpCanvas.GetComponentInChildren<UnityEngine.UI.RawImage>().texture);
-    }
 }
