@@ -212,7 +212,8 @@ public class App
         Vector3 at = Player.transform.position;
         float pitch = Camera.transform.localEulerAngles.x;
         Vector3 look = EditorView.transform.localEulerAngles;
-        screen.AppendLine($"heading {Player.transform.eulerAngles.y:0.#}, camera pitch {(pitch > 180 ? pitch - 360 : pitch):0.#}, editor view ({look.x:0.#}, {look.y:0.#}, {look.z:0.#})");
+        // Adding 0 turns a negative zero into 0 for printing.
+        screen.AppendLine($"heading {Player.transform.eulerAngles.y:0.#}, camera pitch {(pitch > 180 ? pitch - 360 : pitch) + 0f:0.#}, editor view ({look.x + 0f:0.#}, {look.y:0.#}, {look.z:0.#})");
         foreach (var (texture, rect, rotation) in Engine.Drawn)
             screen.AppendLine($"radar: {texture.name} at ({rect.x:0.#}, {rect.y:0.#}) size {rect.width:0.#}x{rect.height:0.#}, turned {rotation:0.#}");
         foreach (GameObject root in Engine.Roots.Where(r => r.activeInHierarchy && r != IconPrefab))
