@@ -25,12 +25,9 @@ namespace GoogleMaps
         public static string Start(string url)
         {
             List<JsonNode> places = JsonNode.Parse(Resource("places.json"))["results"].AsArray().ToList();
-            byte[] blank;
-            using (var png = new MemoryStream())
-            {
-                typeof(MapsServer).Assembly.GetManifestResourceStream("blank.png").CopyTo(png);
-                blank = png.ToArray();
-            }
+            var png = new MemoryStream();
+            Resource("blank.png").CopyTo(png);
+            byte[] blank = png.ToArray();
             var pages = new ConcurrentDictionary<string, List<JsonNode>>();
 
             WebApplicationBuilder builder = WebApplication.CreateSlimBuilder();
@@ -83,11 +80,7 @@ namespace GoogleMaps
             return app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
         }
 
-        private static string Resource(string name)
-        {
-            using var reader = new StreamReader(typeof(MapsServer).Assembly.GetManifestResourceStream(name));
-            return reader.ReadToEnd();
-        }
+        private static Stream Resource(string name) => typeof(MapsServer).Assembly.GetManifestResourceStream(name);
 
         private static JsonObject Answer(string status, JsonArray results) => new JsonObject { ["status"] = status, ["results"] = results };
 

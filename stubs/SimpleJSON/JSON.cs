@@ -1,6 +1,5 @@
 // Replaces the SimpleJSON parser, not that library itself: the members that RadarSystem calls, handing the parsing on
 // to System.Text.Json. A missing key or index gives a node that equals null and converts to null or 0.
-using System.Linq;
 using System.Text.Json;
 
 namespace SimpleJSON
@@ -24,22 +23,12 @@ namespace SimpleJSON
         public JSONNode this[int aIndex] =>
             new JSONNode(element.ValueKind == JsonValueKind.Array && aIndex >= 0 && aIndex < Count ? element[aIndex] : default);
 
-        public int Count => element.ValueKind switch
-        {
-            JsonValueKind.Array => element.GetArrayLength(),
-            JsonValueKind.Object => element.EnumerateObject().Count(),
-            _ => 0,
-        };
+        public int Count => element.ValueKind == JsonValueKind.Array ? element.GetArrayLength() : 0;
 
         /// <summary>A string's text without quotes, any other value's JSON text, or null.</summary>
         public string Value => IsNull ? null : element.ValueKind == JsonValueKind.String ? element.GetString() : element.GetRawText();
 
-        private double Number => element.ValueKind switch
-        {
-            JsonValueKind.Number => element.GetDouble(),
-            JsonValueKind.String when double.TryParse(element.GetString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double d) => d,
-            _ => 0,
-        };
+        private double Number => element.ValueKind == JsonValueKind.Number ? element.GetDouble() : 0;
 
         public override string ToString() => IsNull ? "null" : element.GetRawText();
 

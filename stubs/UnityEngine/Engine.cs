@@ -70,6 +70,7 @@ namespace UnityEngine
         internal override Object Copy()
         {
             GameObject copy = CopyTree();
+            copy.name = name + "(Clone)";
             Engine.roots.Add(copy);
             return copy;
         }
@@ -77,15 +78,9 @@ namespace UnityEngine
         private GameObject CopyTree()
         {
             var copy = (GameObject)MemberwiseClone();
-            copy.name = name.EndsWith("(Clone)") ? name : name + "(Clone)";
             copy.components = new List<Component>();
             foreach (Component c in components) copy.Attach(c.CopyFor(copy));
-            foreach (Transform child in transform.children)
-            {
-                GameObject childCopy = child.gameObject.CopyTree();
-                childCopy.name = child.gameObject.name;
-                childCopy.transform.SetParent(copy.transform);
-            }
+            foreach (Transform child in transform.children) child.gameObject.CopyTree().transform.SetParent(copy.transform);
             return copy;
         }
 
