@@ -514,6 +514,8 @@ public class RadarSystem : MonoBehaviour
             oldLon = lon;
             isLocation = true;
             pubDatacount = 0;
+            // Pages of a search that a Reset cut short must not join this one.
+            placesList.Clear();
             GetResponseBasedOnGeoLocation();
         }
     }
@@ -529,12 +531,16 @@ public class RadarSystem : MonoBehaviour
     /// <summary>
     /// Fetches one result page, appends its matches to placesList and follows next_page_token by
     /// starting itself again. A failure on any page shows the error panel, but results from earlier
-    /// pages stay in placesList.
+    /// pages stay in placesList until the next search starts. A page whose request a Reset or a
+    /// newer request replaced in www while it downloaded is dropped.
     /// </summary>
     private IEnumerator GetResultPage(string url)
     {
         www = new WWW(url);
+        WWW request = www;
         yield return www;
+        if (www != request)
+            yield break;
         if (www.error == null)
         {
             // Distances and bearings for this batch are measured from the position held when the
@@ -1475,12 +1481,15 @@ public class RadarSystem : MonoBehaviour
 
     /// <summary>
     /// Shares www with the Places requests, so no Places search starts until ChangeUserLocation
-    /// resets it.
+    /// resets it. A lookup whose request a Reset or a newer request replaced meanwhile is dropped.
     /// </summary>
     private IEnumerator GetGeoLatLonFromAddress(string url)
     {
         www = new WWW(url);
+        WWW request = www;
         yield return www;
+        if (www != request)
+            yield break;
         if (www.error == null)
         {
             sourcePosition = new Position(latitude, longitude);

@@ -13,18 +13,29 @@ public class JobTests
     {
         App app = Start("radius 5", "search");
 
-        PubData[] found = new[]
+        PubData[] Found() => new[]
         {
             RadarSystem.NorthItemList, RadarSystem.NorthEast1ItemList, RadarSystem.NorthEast2ItemList, RadarSystem.EastItemList,
             RadarSystem.SouthEast1ItemList, RadarSystem.SouthEast2ItemList, RadarSystem.SouthItemList, RadarSystem.SouthWest1ItemList,
             RadarSystem.SouthWest2ItemList, RadarSystem.WestItemList, RadarSystem.NorthWest1ItemList, RadarSystem.NorthWest2ItemList,
         }.SelectMany(l => l).ToArray();
+        PubData[] found = Found();
         // 26 restaurants lie within 5 km; the service answers 20 a page, so the farthest come from the second page.
         Assert.Equal(26, found.Length);
         Assert.Contains(found, p => p.Name == "Little Lahore");
         Assert.All(found, p => Assert.True(p.Distance <= 5));
         Assert.DoesNotContain(found, p => p.Name == "Outer Ring Kitchen");
         Assert.False(app.LoadingPanel.activeSelf);
+
+        // "Current location" tapped while the second page downloads: the new search holds its own places alone, neither
+        // the cut search's first page nor a page of its own read twice.
+        app.Radar.GoSearch();
+        while (!Engine.Waiting) Engine.Frame();
+        Engine.Frame();
+        Assert.True(Engine.Waiting);
+        app.Radar.ChangeToCurrentLocation();
+        app.Settle();
+        Assert.Equal(26, Found().Length);
     }
 
     [Fact]
