@@ -291,6 +291,7 @@ public class OpenPopUp : MonoBehaviour
         yield return www;
         PlacePhoto.transform.GetChild(0).gameObject.SetActive(false);
         PlacePhoto.GetComponent<RawImage>().texture = www.texture;
+        www.Dispose();
         
 
     }

@@ -431,7 +431,7 @@ public class RadarSystem : MonoBehaviour
             {
                 if (!UnityEngine.Input.location.isEnabledByUser)
                 {
-                    yield return null;
+                    yield break;
                 }
 
                 if (UnityEngine.Input.location.isEnabledByUser && UnityEngine.Input.location.status == LocationServiceStatus.Stopped)
@@ -1403,9 +1403,9 @@ public class RadarSystem : MonoBehaviour
     }
 
     /// <summary>
-    /// A non-empty address is geocoded with spaces turned into '+'. The search restarts only after
-    /// the lookup lands; until then updatePosition keeps the old coordinates. An empty address
-    /// re-reads the type and radius and resets at once.
+    /// A non-empty address is geocoded URL-escaped, with spaces turned into '+'. The search restarts
+    /// only after the lookup lands; until then updatePosition keeps the old coordinates. An empty
+    /// address re-reads the type and radius and resets at once.
     /// </summary>
     public void GoSearch()
     {
@@ -1414,7 +1414,7 @@ public class RadarSystem : MonoBehaviour
             _newAddress = newAddressGameObject.GetComponent<InputField>();
             if (_newAddress != null)
             {
-                string newAddress = _newAddress.text.Trim().Replace(' ', '+');
+                string newAddress = WWW.EscapeURL(_newAddress.text.Trim());
                 if (newAddress != string.Empty)
                 {
                     isSearchByNewAddress = true;

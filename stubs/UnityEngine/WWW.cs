@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW
+    public class WWW : IDisposable
     {
         private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         private readonly Task<HttpResponseMessage> request;
@@ -22,6 +22,14 @@ namespace UnityEngine
         }
 
         public bool isDone => request.IsCompleted;
+
+        /// <summary>Form-encodes text for a query: '+' for a space, %XX for the rest.</summary>
+        public static string EscapeURL(string s) => System.Net.WebUtility.UrlEncode(s);
+
+        public void Dispose()
+        {
+            if (request.IsCompletedSuccessfully) request.Result.Dispose();
+        }
 
         /// <summary>Null on a 2xx answer, else the reason.</summary>
         public string error => Finish().failure;
