@@ -22,9 +22,9 @@ public class OpenPopUp : MonoBehaviour
     private GameObject PlacePhoto;
 
     //Constants that represents the list object
-    private const string name = "Name";
-    private const string address = "Address";
-    private const string distance = "Distance";
+    private const string nameLabel = "Name";
+    private const string addressLabel = "Address";
+    private const string distanceLabel = "Distance";
 
     /// <summary>
     /// Static copies of the sector lists, filled once from RadarSystem and shared by every
@@ -45,7 +45,7 @@ public class OpenPopUp : MonoBehaviour
 
     public OpenPopUp()
     {
-        placeInfoList = new List<string> { name, address, distance};
+        placeInfoList = new List<string> { nameLabel, addressLabel, distanceLabel};
     }
 
     // Start is called before the first frame update
@@ -240,11 +240,11 @@ public class OpenPopUp : MonoBehaviour
             GameObject content = infoContentBox[i];
             content.SetActive(true);
 
-            List<Transform> getInfoTransform = MyGetComponent(placeInfoList, ref content);
+            List<Transform> infoTransforms = FindInfoLabels(placeInfoList, ref content);
 
-            for (int j = 0; j < getInfoTransform.Count; j++)
+            for (int j = 0; j < infoTransforms.Count; j++)
             {
-                Transform t = getInfoTransform[j];
+                Transform t = infoTransforms[j];
 
                 // Index j maps to name, address, distance only if every label was found; a missing
                 // label shifts the later ones.
@@ -281,7 +281,7 @@ public class OpenPopUp : MonoBehaviour
 
         iconInfoContentBox.transform.GetChild(0).gameObject.GetComponent<Text>().text = _name.Length > 20 ? $"{_name.Substring(0, 17)}..." : _name;
         iconInfoContentBox.transform.GetChild(1).gameObject.GetComponent<Text>().text = _address;
-        iconInfoContentBox.transform.Find(distance).GetComponentInChildren<Text>().text = $"{_distance} Km";
+        iconInfoContentBox.transform.Find(distanceLabel).GetComponentInChildren<Text>().text = $"{_distance} Km";
         
         WWW www = new WWW(photourl);
         // The canvas is shown before waiting, so the text is visible while the photo loads.
@@ -296,19 +296,19 @@ public class OpenPopUp : MonoBehaviour
 
     }
 
-    private List<Transform> MyGetComponent(List<string> friendsProfile, ref GameObject detailBox)
+    private List<Transform> FindInfoLabels(List<string> labelNames, ref GameObject detailBox)
     {
-        List<Transform> c = new List<Transform>();
+        List<Transform> labels = new List<Transform>();
 
-        foreach (string profile in friendsProfile)
+        foreach (string labelName in labelNames)
         {
             // The distance label sits under the row's third child, so it is searched there; name
             // and address are direct children.
-            Transform s = profile == distance ? detailBox.transform.GetChild(2).transform.Find(profile) : detailBox.transform.Find(profile);
-            if (s != null)
-                c.Add(s);
+            Transform label = labelName == distanceLabel ? detailBox.transform.GetChild(2).transform.Find(labelName) : detailBox.transform.Find(labelName);
+            if (label != null)
+                labels.Add(label);
         }
 
-        return c;
+        return labels;
     }
 }
