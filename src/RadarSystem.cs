@@ -178,7 +178,7 @@ public class RadarSystem : MonoBehaviour
 
     #region UI Elements
 
-    private InputField _searchDropDown;
+    private InputField _searchInputField;
     private InputField _radiusInputField;
     private Slider _radiusSlider;
     public InputField _newAddress;
@@ -235,7 +235,7 @@ public class RadarSystem : MonoBehaviour
         }
         URL.apiKey = googleApiKey;
         // The request takes metres, so a 2 km slider value becomes 2000.
-        URL.radiusValue = CovertIntoKMToMeter(radiusInKm);
+        URL.radiusValue = ConvertKMIntoMeter(radiusInKm);
         URL.queryTypesValue = searchtype;
         // The method is invoked by name, starting at once and repeating every 10 seconds; renaming
         // CheckLocation stops it without any error.
@@ -249,7 +249,7 @@ public class RadarSystem : MonoBehaviour
     /// z points north, matching IconWorldLocation. Canvases stay hidden until CreateChild shows
     /// one, and already active canvases are skipped.
     /// </summary>
-    private void SetCanvasPostion()
+    private void SetCanvasPositions()
     {
         for (int i = 0; i < canvasList.Count; i++)
         {
@@ -357,8 +357,8 @@ public class RadarSystem : MonoBehaviour
         else
         {
             int listcount = iconcanvaslist.Count;
-            float yheightOfLate = iconcanvaslist[listcount - 1].transform.position.y;
-            item.transform.position = new Vector3(transform.position.x + x, yheightOfLate + (item.GetComponent<RectTransform>().rect.height / 1.2f), transform.position.z + z);
+            float lastIconY = iconcanvaslist[listcount - 1].transform.position.y;
+            item.transform.position = new Vector3(transform.position.x + x, lastIconY + (item.GetComponent<RectTransform>().rect.height / 1.2f), transform.position.z + z);
             item.transform.rotation = Quaternion.Euler(0, degree, 0);
             iconcanvaslist.Add(item);
             return item.transform.GetChild(0).transform.GetChild(0).gameObject;
@@ -394,7 +394,7 @@ public class RadarSystem : MonoBehaviour
             isLocation = false;
             if (!iconMode)
             {
-                SetCanvasPostion();
+                SetCanvasPositions();
             }
         }
 
@@ -551,7 +551,7 @@ public class RadarSystem : MonoBehaviour
             if (nextPageToken != null)
             {
                 Debug.Log("GetResultPage1 if (nextPageToken != null) and list count" + placesList.Count);
-                string secondary_place_url = GetBaseUrl(nextPageToken);
+                string secondary_place_url = GetNextPageUrl(nextPageToken);
                 StartCoroutine(GetResultPage(secondary_place_url));
             }
             else
@@ -621,7 +621,7 @@ public class RadarSystem : MonoBehaviour
         return nextPageToken;
     }
 
-    private string GetBaseUrl(SimpleJSON.JSONNode nextPageToken)
+    private string GetNextPageUrl(SimpleJSON.JSONNode nextPageToken)
     {
         URL.pagetokenValue = string.Empty;
         URL.pagetokenValue = nextPageToken.Value.ToString().Replace('"', '\0');
@@ -1021,8 +1021,8 @@ public class RadarSystem : MonoBehaviour
     /// </summary>
     void SetIconChildValues(ref GameObject iconcanvas, PubData item)
     {
-        float debounduMinmumValue = 2;
-        float debounduMaximumValue = 10;
+        float minimumSpread = 2;
+        float maximumSpread = 10;
 
         if (!iconcanvas.activeInHierarchy)
         {
@@ -1032,7 +1032,7 @@ public class RadarSystem : MonoBehaviour
         string itemPlaceName = item.Name;
         string itemDistance = item.Distance.ToString();
         float fractionvalue = (float)item.Distance / (float)radiusInKm;
-        iconcanvas.transform.localPosition = new Vector3(UnityEngine.Random.Range(-debounduMaximumValue, debounduMaximumValue), 0, UnityEngine.Random.Range(-debounduMinmumValue, debounduMinmumValue));
+        iconcanvas.transform.localPosition = new Vector3(UnityEngine.Random.Range(-maximumSpread, maximumSpread), 0, UnityEngine.Random.Range(-minimumSpread, minimumSpread));
         iconcanvas.transform.localScale *= ObjectScaling(fractionvalue);
         SetIconImage(ref iconcanvas, item);
         StartCoroutine(GetPlacePhoto(iconcanvas, item, itemPlaceName, itemDistance));
@@ -1284,24 +1284,24 @@ public class RadarSystem : MonoBehaviour
     /// </summary>
     float ObjectScaling(float scalingFraction)
     {
-        float fractionvalue = 1f;
+        float scaleValue = 1f;
         if (scalingFraction <= 1f && scalingFraction >= 0.8f)
         {
-            fractionvalue = 0.4f;
+            scaleValue = 0.4f;
         }
         else if (scalingFraction < 0.8f && scalingFraction >= 0.6f)
         {
-            fractionvalue = 0.6f;
+            scaleValue = 0.6f;
         }
         else if (scalingFraction < 0.6f && scalingFraction >= 0.4f)
         {
-            fractionvalue = 0.8f;
+            scaleValue = 0.8f;
         }
         else if (scalingFraction < 0.4f)
         {
-            fractionvalue = 1f;
+            scaleValue = 1f;
         }
-        return fractionvalue;
+        return scaleValue;
     }
 
     /// <summary>
@@ -1330,8 +1330,8 @@ public class RadarSystem : MonoBehaviour
         var text = child.GetComponentInChildren<UnityEngine.UI.Text>();
         text.text = name.Length > 29 ? string.Format("{0}....", name.Substring(0, 25)) : name;
 
-        var district = child.transform.Find("GameObject").GetComponentInChildren<UnityEngine.UI.Text>();
-        district.text = string.Format("{0} Km", distance);
+        var distanceText = child.transform.Find("GameObject").GetComponentInChildren<UnityEngine.UI.Text>();
+        distanceText.text = string.Format("{0} Km", distance);
     }
 
     /// <summary>
@@ -1390,16 +1390,16 @@ public class RadarSystem : MonoBehaviour
 
     /// <summary>
     /// An empty field is filled with "Restaurants" and written back into the input. This also
-    /// assigns _searchDropDown, which GoSearch and ChangeUserLocation require to be non-null.
+    /// assigns _searchInputField, which GoSearch and ChangeUserLocation require to be non-null.
     /// </summary>
-    private string GetDropDownSelectedText()
+    private string GetSearchText()
     {
-        _searchDropDown = searchGameObejct.GetComponent<InputField>();
-        if (_searchDropDown != null && _searchDropDown.text == "")
+        _searchInputField = searchGameObejct.GetComponent<InputField>();
+        if (_searchInputField != null && _searchInputField.text == "")
         {
-            _searchDropDown.text = "Restaurants";
+            _searchInputField.text = "Restaurants";
         }
-        return _searchDropDown.text;
+        return _searchInputField.text;
     }
 
     /// <summary>
@@ -1418,19 +1418,19 @@ public class RadarSystem : MonoBehaviour
                 if (newAddress != string.Empty)
                 {
                     isSearchByNewAddress = true;
-                    string secondary_url = "https://maps.googleapis.com/maps/api/geocode/json?address=" + newAddress + "&key=" + googleApiKey;
-                    StartCoroutine(GetGeoLatLonFromAddress(secondary_url));
+                    string geocode_url = "https://maps.googleapis.com/maps/api/geocode/json?address=" + newAddress + "&key=" + googleApiKey;
+                    StartCoroutine(GetGeoLatLonFromAddress(geocode_url));
                 }
                 else
                 {
-                    if (_searchDropDown != null && _radiusSlider != null)
+                    if (_searchInputField != null && _radiusSlider != null)
                     {
-                        searchtype = GetDropDownSelectedText();
+                        searchtype = GetSearchText();
                         radiusInKm = (int)_radiusSlider.value;
                         if (searchtype != string.Empty && radiusInKm != 0)
                         {
                             URL.queryTypesValue = searchtype;
-                            URL.radiusValue = CovertIntoKMToMeter(radiusInKm);
+                            URL.radiusValue = ConvertKMIntoMeter(radiusInKm);
                             Reset();
                         }
 
@@ -1442,14 +1442,14 @@ public class RadarSystem : MonoBehaviour
 
     public void ChangeUserLocation()
     {
-        if (_searchDropDown != null && _radiusSlider != null)
+        if (_searchInputField != null && _radiusSlider != null)
         {
-            searchtype = GetDropDownSelectedText();
+            searchtype = GetSearchText();
             radiusInKm = (int)_radiusSlider.value;
             if (searchtype != string.Empty && radiusInKm != 0)
             {
                 URL.queryTypesValue = searchtype;
-                URL.radiusValue = CovertIntoKMToMeter(radiusInKm);
+                URL.radiusValue = ConvertKMIntoMeter(radiusInKm);
                 Reset();
             }
 
@@ -1552,7 +1552,7 @@ public class RadarSystem : MonoBehaviour
     {
         if (searchGameObejct != null)
         {
-            searchtype = GetDropDownSelectedText();
+            searchtype = GetSearchText();
         }
 
         if (radiusGameObejct != null)
@@ -1574,12 +1574,12 @@ public class RadarSystem : MonoBehaviour
         errorMessageText.text = errormessage;
     }
 
-    private int CovertStringIntoInt(string text)
+    private int ConvertStringIntoInt(string text)
     {
         return Convert.ToInt32(text);
     }
 
-    private int CovertIntoKMToMeter(int kms)
+    private int ConvertKMIntoMeter(int kms)
     {
         return (kms * 1000);
     }
@@ -1656,7 +1656,7 @@ public class RadarSystem : MonoBehaviour
     {
         ResetCanvasInfoList();
         ResetPopUpLists();
-        ResetIconPopUpCanavs();
+        ResetIconPopUpCanvas();
         ResetListCount();
         ResetIconCanvasChildValues();
         ResetCanvasChildValues();
@@ -1769,7 +1769,7 @@ public class RadarSystem : MonoBehaviour
         }
     }
 
-    private void ResetIconPopUpCanavs()
+    private void ResetIconPopUpCanvas()
     {
         GetComponent<OpenPopUp>().CloseIconCanvasPopUp();
     }
