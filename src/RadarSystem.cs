@@ -596,23 +596,22 @@ public class RadarSystem : MonoBehaviour
             if (node != null)
             {
                 var resultLocation = node["geometry"]["location"];
-                Position destinationPosition = new Position((double)resultLocation["lat"], (double)resultLocation["lng"]);
+                Position destinationPosition = new Position(resultLocation["lat"], resultLocation["lng"]);
                 double distance = positionHandler.CalculateDistance(sourcePosition, destinationPosition, DistanceType.Kilometers);
                 if (distance <= radiusInKm)
                 {
                     PubData pubvalue = new PubData();
-                    pubvalue.FormattedAddress = (string)node["formatted_address"];
-                    pubvalue.Name = (string)node["name"];
-                    pubvalue.photo.Height = (int)node["photos"][0]["height"];
-                    pubvalue.photo.PhotoReference = (string)node["photos"][0]["photo_reference"];
-                    pubvalue.photo.Width = (int)node["photos"][0]["width"];
-                    pubvalue.Vicinity = (string)node["vicinity"];
-                    pubvalue.Id = (string)node["id"];
-                    pubvalue.PlaceId = (string)node["place_id"];
-                    var types = node["types"][0];
-                    pubvalue.Types = (string)types;
-                    pubvalue.Geometry.Location.Lat = (double)resultLocation["lat"];
-                    pubvalue.Geometry.Location.Lng = (double)resultLocation["lng"];
+                    pubvalue.FormattedAddress = node["formatted_address"];
+                    pubvalue.Name = node["name"];
+                    pubvalue.photo.Height = node["photos"][0]["height"];
+                    pubvalue.photo.PhotoReference = node["photos"][0]["photo_reference"];
+                    pubvalue.photo.Width = node["photos"][0]["width"];
+                    pubvalue.Vicinity = node["vicinity"];
+                    pubvalue.Id = node["id"];
+                    pubvalue.PlaceId = node["place_id"];
+                    pubvalue.Types = node["types"][0];
+                    pubvalue.Geometry.Location.Lat = resultLocation["lat"];
+                    pubvalue.Geometry.Location.Lng = resultLocation["lng"];
                     pubvalue.Distance = distance;
                     placesList.Add(pubvalue);
                 }
@@ -624,7 +623,7 @@ public class RadarSystem : MonoBehaviour
     private string GetNextPageUrl(SimpleJSON.JSONNode nextPageToken)
     {
         URL.pagetokenValue = string.Empty;
-        URL.pagetokenValue = nextPageToken.Value.ToString().Replace('"', '\0');
+        URL.pagetokenValue = nextPageToken.Value.Replace('"', '\0');
         return $"https://maps.googleapis.com/maps/api/place/textsearch/json?location={latitude},{longitude}&{URL.radius}{URL.radiusValue}&{URL.queryTypes}{URL.queryTypesValue}&{URL.pagetoken}{URL.pagetokenValue}&{URL.key}{URL.apiKey}";
     }
 
@@ -1031,7 +1030,7 @@ public class RadarSystem : MonoBehaviour
 
         string itemPlaceName = item.Name;
         string itemDistance = item.Distance.ToString();
-        float fractionvalue = (float)item.Distance / (float)radiusInKm;
+        float fractionvalue = (float)item.Distance / radiusInKm;
         iconcanvas.transform.localPosition = new Vector3(UnityEngine.Random.Range(-maximumSpread, maximumSpread), 0, UnityEngine.Random.Range(-minimumSpread, minimumSpread));
         iconcanvas.transform.localScale *= ObjectScaling(fractionvalue);
         SetIconImage(ref iconcanvas, item);
@@ -1310,9 +1309,8 @@ public class RadarSystem : MonoBehaviour
     /// </summary>
     private Vector3 IconWorldLocation(double degree, float radius)
     {
-        float angle = Mathf.Cos((float)degree * (Mathf.PI / 180.0f)) * radius;
-        float posX = (Mathf.Sin((float)(degree) * (Mathf.PI / 180.0f)) * radius);
-        float posZ = angle;
+        float posX = (Mathf.Sin((float)degree * (Mathf.PI / 180.0f)) * radius);
+        float posZ = Mathf.Cos((float)degree * (Mathf.PI / 180.0f)) * radius;
         return new Vector3(posX, 0, posZ);
     }
 
@@ -1522,13 +1520,13 @@ public class RadarSystem : MonoBehaviour
                 {
                     // In fake mode the geocoded point replaces the fake coordinates, because
                     // updatePosition prefers those over everything else.
-                    fakeLatitude = (float)resultLocation["lat"];
-                    fakeLongitude = (float)resultLocation["lng"];
+                    fakeLatitude = resultLocation["lat"];
+                    fakeLongitude = resultLocation["lng"];
                 }
                 else
                 {
-                    latitude = (float)resultLocation["lat"];
-                    longitude = (float)resultLocation["lng"];
+                    latitude = resultLocation["lat"];
+                    longitude = resultLocation["lng"];
                 }
                 ChangeUserLocation();
             }
