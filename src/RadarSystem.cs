@@ -1309,8 +1309,8 @@ public class RadarSystem : MonoBehaviour
     /// </summary>
     private Vector3 IconWorldLocation(double degree, float radius)
     {
-        float posX = (Mathf.Sin((float)degree * (Mathf.PI / 180.0f)) * radius);
-        float posZ = Mathf.Cos((float)degree * (Mathf.PI / 180.0f)) * radius;
+        float posX = (Mathf.Sin((float)degree * Mathf.Deg2Rad) * radius);
+        float posZ = Mathf.Cos((float)degree * Mathf.Deg2Rad) * radius;
         return new Vector3(posX, 0, posZ);
     }
 
